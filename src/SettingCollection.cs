@@ -568,7 +568,7 @@ public class SettingCollection : SettingNode, IDisposable
 	public String FilterPlus
 	{
 		[System.Security.SecuritySafeCritical]  // auto-generated
-		get { StringBuilder ret=null; CSDKException.Check(RecAPI.kRecGetFilterPlus(settingID,ret),true); return ret.ToString();}
+		get { StringBuilder ret=new StringBuilder(256); CSDKException.Check(RecAPI.kRecGetFilterPlus(settingID,ret),true); return ret.ToString();}
 		[System.Security.SecuritySafeCritical]  // auto-generated
 		set {CSDKException.Check(RecAPI.kRecSetFilterPlus(settingID,value),true);}
 	}

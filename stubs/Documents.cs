@@ -223,7 +223,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
             if (index < -1 || index > doc.Pages.Count)
                 return BadIndex(index);
             doc.Pages.Insert(index == -1 ? doc.Pages.Count : index, doc.Copy(page));
-            if (RecAPI.GetSetting(sid, "APIPlus.FreehPageAfterInsert", false))
+            if (RecAPI.GetSetting(sid, "APIPlus.FreehPageAfterInsert", 0) != 0)
                 RecAPI.Drop(hPage);
             return RecAPI.Ok();
         }
@@ -242,7 +242,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
             if (index < 0 || index >= doc.Pages.Count)
                 return BadIndex(index);
             doc.Pages[index] = doc.Copy(page);
-            if (RecAPI.GetSetting(sid, "APIPlus.FreehPageAfterInsert", false))
+            if (RecAPI.GetSetting(sid, "APIPlus.FreehPageAfterInsert", 0) != 0)
                 RecAPI.Drop(hPage);
             return RecAPI.Ok();
         }

@@ -240,6 +240,23 @@ namespace Normenex.OmniPage.CSDK.CAPI
             value = GetSetting(sid, name, value);
             return Ok();
         }
+
+        /// <summary>Reads a named setting as an integer; 0 when it was never set.</summary>
+        public static RECERR kRecSettingGetInt(int sid, string name, out int value)
+        {
+            value = 0;
+            if (string.IsNullOrEmpty(name))
+                return Fail(RECERR.ERR_PARAMETER, "no setting name");
+            return GetSetting(sid, name, ref value);
+        }
+
+        /// <summary>Writes a named setting as an integer.</summary>
+        public static RECERR kRecSettingSetInt(int sid, string name, int value)
+        {
+            if (string.IsNullOrEmpty(name))
+                return Fail(RECERR.ERR_PARAMETER, "no setting name");
+            return SetSetting(sid, name, value);
+        }
     }
 
     public static partial class RecAPIPlus
