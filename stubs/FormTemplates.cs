@@ -71,50 +71,6 @@ namespace Normenex.OmniPage.CSDK.CAPI
                 return zoneXml ?? (zoneXml = new XmlSerializer(typeof(List<ZONE>)));
         }
 
-        /// <summary>The bytes of a disk file or of an engine memory file, or null when it is missing.</summary>
-        static byte[] ReadTemplateBytes(string name)
-        {
-            if (name == null)
-                return null;
-            if (!name.StartsWith("*"))
-                return System.IO.File.Exists(name) ? System.IO.File.ReadAllBytes(name) : null;
-            // A memory file is read by taking it out and writing it back.
-            IntPtr data, size;
-            if (kRecRemoveW(name, out data, out size) < 0)
-                return null;
-            byte[] bytes = new byte[size.ToInt64()];
-            if (bytes.Length > 0)
-                Marshal.Copy(data, bytes, 0, bytes.Length);
-            kRecFree(data);
-            return WriteTemplateBytes(name, bytes) < 0 ? null : bytes;
-        }
-
-        static RECERR WriteTemplateBytes(string name, byte[] bytes)
-        {
-            if (string.IsNullOrEmpty(name))
-                return Fail(RECERR.ERR_PARAMETER, "no file name");
-            if (!name.StartsWith("*"))
-            {
-                try
-                {
-                    System.IO.File.WriteAllBytes(name, bytes);
-                }
-                catch (Exception e)
-                {
-                    return Fail(RECERR.ERR_FILE, "cannot write " + name + ": " + e.Message);
-                }
-                return Ok();
-            }
-            IntPtr stream;
-            uint written;
-            RECERR rc = kRecOpenW(name, Engine.FILEOPENFLAGS.RC_CREATE | Engine.FILEOPENFLAGS.RC_WRITE, out stream);
-            if (rc < 0)
-                return rc;
-            rc = kRecWrite(stream, bytes, (uint)bytes.Length, out written);
-            RECERR closed = kRecClose(stream);
-            return rc < 0 ? rc : closed;
-        }
-
         static string TemplateText(StubFormTemplate t)
         {
             StringBuilder sb = new StringBuilder("FORMTEMPLATE\n");
@@ -192,7 +148,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
             list = null;
             if (Settings(sid) == null)
                 return Fail(RECERR.ERR_INVALID_HANDLE, "unknown settings collection " + sid);
-            byte[] bytes = ReadTemplateBytes(filename);
+            byte[] bytes = ReadFileBytes(filename);
             if (bytes == null)
                 return NoFile(filename);
             try
@@ -278,7 +234,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
                     else if (s.Value is string || s.Value is Enum || (s.Value != null && s.Value.GetType().IsPrimitive))
                         t.Settings.Add(new KeyValuePair<string, string>(s.Key, Convert.ToString(s.Value, CultureInfo.InvariantCulture)));
                 }
-            return WriteTemplateBytes(filename, Encoding.UTF8.GetBytes(TemplateText(t)));
+            return WriteFileBytes(filename, Encoding.UTF8.GetBytes(TemplateText(t)));
         }
 
         /// <summary>Loads the (first) template of a file.</summary>

@@ -90,7 +90,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
                 using (Image img = Image.FromStream(new MemoryStream(data)))
                 {
                     List<Bitmap> pages = new List<Bitmap>();
-                    int count = img.GetFrameDimensionsList().Length > 0 ? img.GetFrameCount(FrameDimension.Page) : 1;
+                    int count = img.FrameDimensionsList.Length > 0 ? img.GetFrameCount(FrameDimension.Page) : 1;
                     for (int i = 0; i < count; i++)
                     {
                         if (count > 1)
