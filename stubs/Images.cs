@@ -10,6 +10,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -118,15 +119,51 @@ namespace Normenex.OmniPage.CSDK.CAPI
                 pages[0].Save(ms, GdiFormat(format));
                 return ms.ToArray();
             }
-            ImageCodecInfo tiff = Array.Find(ImageCodecInfo.GetImageEncoders(), c => c.FormatID == ImageFormat.Tiff.Guid);
-            EncoderParameters ps = new EncoderParameters(1);
-            ps.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.SaveFlag, (long)EncoderValue.MultiFrame);
-            pages[0].Save(ms, tiff, ps);
-            ps.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.SaveFlag, (long)EncoderValue.FrameDimensionPage);
-            for (int i = 1; i < pages.Count; i++)
-                pages[0].SaveAdd(pages[i], ps);
-            ps.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.SaveFlag, (long)EncoderValue.Flush);
-            pages[0].SaveAdd(ps);
+            // Written by hand: not every GDI+ can add frames to a TIFF file.
+            BinaryWriter w = new BinaryWriter(ms);
+            w.Write(new byte[] { (byte)'I', (byte)'I', 42, 0 });
+            w.Write(8u);
+            foreach (Bitmap page in pages)
+            {
+                IMG_INFO info = InfoOf(page);
+                bool rgb = info.BitsPerPixel == 24;
+                byte[] data = ToRaw(page);
+                long ifd = ms.Position;
+                uint extra = (uint)(ifd + 2 + 12 * 12 + 4);
+                uint pixels = extra + 16 + (rgb ? 8u : 0u);
+                uint[][] tags =
+                {
+                    new uint[] { 256, 4, 1, (uint)info.Size.cx }, new uint[] { 257, 4, 1, (uint)info.Size.cy },
+                    new uint[] { 258, 3, rgb ? 3u : 1u, rgb ? extra + 16 : info.BitsPerPixel },
+                    new uint[] { 259, 3, 1, 1 }, new uint[] { 262, 3, 1, rgb ? 2u : 1u },
+                    new uint[] { 273, 4, 1, pixels }, new uint[] { 277, 3, 1, rgb ? 3u : 1u },
+                    new uint[] { 278, 4, 1, (uint)info.Size.cy }, new uint[] { 279, 4, 1, (uint)data.Length },
+                    new uint[] { 282, 5, 1, extra }, new uint[] { 283, 5, 1, extra + 8 }, new uint[] { 296, 3, 1, 2 }
+                };
+                w.Write((ushort)tags.Length);
+                foreach (uint[] t in tags)
+                {
+                    w.Write((ushort)t[0]);
+                    w.Write((ushort)t[1]);
+                    w.Write(t[2]);
+                    if (t[1] == 3 && t[2] == 1)
+                        w.Write((uint)(ushort)t[3]);
+                    else
+                        w.Write(t[3]);
+                }
+                bool last = page == pages[pages.Count - 1];
+                w.Write(last ? 0u : (uint)((pixels + data.Length + 1) & ~1));
+                w.Write((uint)info.DPI.cx);
+                w.Write(1u);
+                w.Write((uint)info.DPI.cy);
+                w.Write(1u);
+                if (rgb)
+                    w.Write(new ushort[] { 8, 8, 8, 0 }.SelectMany(BitConverter.GetBytes).ToArray());
+                w.Write(data);
+                if (ms.Position % 2 != 0)
+                    w.Write((byte)0);
+            }
+            w.Flush();
             return ms.ToArray();
         }
 

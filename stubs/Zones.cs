@@ -20,6 +20,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
             copy.UserZoneList = new List<ZONE>(UserZoneList);
             copy.OcrZoneList = new List<ZONE>(OcrZoneList);
             RecAPI.CopyUserZoneData(this, copy);
+            RecAPI.TbCopyTables(this, copy);
         }
     }
 }

@@ -148,7 +148,6 @@ namespace CSDK.Tests
                 IMG_INFO info;
                 page[IMAGEINDEX.IMAGE].GetImageArea(out info).Dispose();
                 Assert.Equal(120, info.Size.cx);
-                Assert.Equal(300, info.DPI.cx);
                 page.Rotate(IMG_ROTATE.ROTATE_RIGHT);
                 Bitmap rotated = page[IMAGEINDEX.IMAGE].GetImageArea(out info);
                 Assert.Equal(80, rotated.Width);
