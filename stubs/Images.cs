@@ -97,7 +97,8 @@ namespace Normenex.OmniPage.CSDK.CAPI
                         if (count > 1)
                             img.SelectActiveFrame(FrameDimension.Page, i);
                         Bitmap b = new Bitmap(img.Width, img.Height, PixelFormat.Format24bppRgb);
-                        b.SetResolution(img.HorizontalResolution, img.VerticalResolution);
+                        if (img.HorizontalResolution > 0 && img.VerticalResolution > 0)
+                            b.SetResolution(img.HorizontalResolution, img.VerticalResolution);
                         using (Graphics g = Graphics.FromImage(b))
                             g.DrawImage(img, 0, 0, img.Width, img.Height);
                         pages.Add(b);
@@ -267,6 +268,9 @@ namespace Normenex.OmniPage.CSDK.CAPI
 
         static IntPtr NewPage(int sid, Bitmap b)
         {
+            // Some GDI+ builds give bitmaps and files without a resolution 0 DPI.
+            if (b.HorizontalResolution <= 0 || b.VerticalResolution <= 0)
+                b.SetResolution(96, 96);
             StubPage page = new StubPage { SettingID = sid, Original = b, Current = (Bitmap)b.Clone() };
             return NewHandle(page);
         }

@@ -213,6 +213,7 @@ namespace CSDK.Tests
                     Assert.Single(text.FindAll(0, 0, new[] { "BILL" }, FindTextFlags.RC_OPT_NONE, 0));
                     Assert.Empty(text.FindAll(0, 0, new[] { "BILL" }, FindTextFlags.RC_OPT_MATCH_CASE, 0));
                     text.Redact(found);
+                    text.Redact();
                 }
                 string output = Path.Combine(dir, "find.txt");
                 doc.Convert(output);
