@@ -29,6 +29,11 @@ static class Program
             settings.ProgressEvent += (s, e) => { };
             settings.ProcessEvent += (s, e) => Console.WriteLine("Processed a page");
             Console.WriteLine("Brightness: " + settings.ImageBrightness);
+            string settingsFile = Path.Combine(dir, "settings.ini");
+            File.WriteAllText(settingsFile, "ImgBrightness=70\n");
+            settings.Load(settingsFile);
+            Console.WriteLine("Brightness loaded: " + settings.ImageBrightness);
+            Console.WriteLine("Vertical dictionaries: " + VerticalDictionaries.Dictionaries.Length);
             settings.BarTypes.Current = new[] { BAR_TYPE.BAR_CODE39 };
             Console.WriteLine("Bar types: " + string.Join(", ", settings.BarTypes.Current));
             settings.SpellLanguages.Current = LANGUAGES.LANG_GER;
@@ -82,6 +87,7 @@ static class Program
                         Console.WriteLine("Found: " + found.Length);
                         foreach (FoundText f in found)
                             text.Redact(f);
+                        text.Redact();
                     }
                     doc.Save(docfile);
                 }
