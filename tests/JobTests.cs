@@ -279,5 +279,49 @@ namespace CSDK.Tests
             using (DCProject dc = DCProject.Open(project, 0))
                 Assert.True(dc.IsTrained());
         }
+    
+
+        [Fact]
+        public void CheckReturnsFalseWithoutRaisingAndRecordsEachCode()
+        {
+            Assert.False(CSDKException.Check(RECERR.ERR_PARAMETER, false));
+            Assert.Equal(RECERR.ERR_PARAMETER, Engine.RECERR);
+            Assert.True(CSDKException.Check(RECERR.REC_OK));
+            Assert.Equal(RECERR.REC_OK, Engine.RECERR);
+        }
+
+        [Fact]
+        public void ClassAttributesAndMetaWordsAreListedBack()
+        {
+            using (DCProject dc = new DCProject(Path.Combine(dir, "meta.dcp"), 0))
+            {
+                DCClass cls = dc.AddClass("invoice");
+                cls.SetAttribute("owner", "accounts");
+                cls.SetAttribute("kind", "bill");
+                Assert.Equal(2, cls.Attributes.Count);
+                Assert.Equal("bill", cls.Attributes["kind"]);
+                dc.SetMetaWords(LANGUAGES.LANG_ENG, new List<DCMetaWord> { new DCMetaWord { Pattern = "total", Value = "2" } });
+                Assert.Equal("total", dc.GetMetaWords(LANGUAGES.LANG_ENG).Single().Pattern);
+            }
+        }
+
+        [Fact]
+        public void PageFromBitmapGivesTheBitmapBack()
+        {
+            using (Bitmap bmp = new Bitmap(40, 30))
+            {
+                using (Graphics g = Graphics.FromImage(bmp))
+                    g.Clear(Color.White);
+                bmp.SetPixel(5, 7, Color.Black);
+                IMG_INFO info = new IMG_INFO { Size = new SIZE { cx = 40, cy = 30 }, DPI = new SIZE { cx = 200, cy = 200 }, BitsPerPixel = 24 };
+                using (Page page = new Page(bmp, info))
+                using (Bitmap back = page[IMAGEINDEX.IMAGE].GetImageArea(out info))
+                {
+                    Assert.Equal(30, back.Height);
+                    Assert.Equal(0, back.GetPixel(5, 7).R);
+                    Assert.Equal(255, back.GetPixel(6, 7).R);
+                }
+            }
+        }
     }
 }
