@@ -27,7 +27,7 @@ static class Program
             SettingCollection settings = new SettingCollection(new SettingCollection());
             settings.ImageBrightness = 60;
             settings.ProgressEvent += (s, e) => { };
-            settings.ProcessEvent += (s, e) => Console.WriteLine("Processed a page");
+            settings.ProcessEvent += (s, e) => Console.WriteLine("Processed a page, more follow: " + e.Continue);
             Console.WriteLine("Brightness: " + settings.ImageBrightness);
             string settingsFile = Path.Combine(dir, "settings.ini");
             File.WriteAllText(settingsFile, "ImgBrightness=70\n");
@@ -39,6 +39,11 @@ static class Program
             settings.SpellLanguages.Current = LANGUAGES.LANG_GER;
             Console.WriteLine("Spell language: " + settings.SpellLanguages.Current);
             Console.WriteLine("Code pages: " + settings.CodePages.Current);
+
+            // One-touch processing of the image into an output file; ProcessEvent reports each page.
+            string onetouch = Path.Combine(dir, "onetouch.txt");
+            settings.ProcessPages(onetouch, new[] { image });
+            Console.WriteLine("One-touch output: " + File.ReadAllText(onetouch).Trim());
 
             // 5. Image files.
             string tif = Path.Combine(dir, "pages.tif");

@@ -195,7 +195,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
                 return rc;
             data.rect = page.OcrZoneList[index].rectBound;
             data.nRects = d.Layout.Count;
-            data.nCells = d.Layout.Count;
+            data.nCells = TbOcrCellCount(page, index);
             data.nLetters = page.Letters == null ? 0 : page.ZoneLetters(index).Length;
             return rc;
         }

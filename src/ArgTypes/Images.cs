@@ -26,17 +26,17 @@ namespace Normenex.OmniPage.CSDK.ArgTypes
         public IMF_FORMAT Format;
     }
 
-    /// <summary>Image file formats.</summary>
+    /// <summary>Image file formats; the RF_ values are bits, so that they combine.</summary>
     public enum IMF_FORMAT
     {
         /// <summary>Found from the file.</summary>
         FF_AUTO = -1,
-        RF_TIF = 0,
-        RF_BMP,
-        RF_PNG,
-        RF_JPEG,
-        RF_GIF,
-        RF_PDF,
+        RF_TIF = 1,
+        RF_BMP = 2,
+        RF_PNG = 4,
+        RF_JPEG = 8,
+        RF_GIF = 16,
+        RF_PDF = 32,
     }
 
     /// <summary>Modes of opening an image file.</summary>
