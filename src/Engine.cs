@@ -6,6 +6,7 @@
  */
 using System;
 using System.IO;
+using System.Security;
 using Normenex.OmniPage.CSDK.ArgTypes;
 using Normenex.OmniPage.CSDK.CAPI;
 
@@ -43,6 +44,7 @@ namespace Normenex.OmniPage.CSDK.Objects
         /// Starts the engine, and its document layer when apiplus is true. A second call while the
         /// engine runs does nothing.
         /// </summary>
+        [SecuritySafeCritical]
         public static void Init(string company, string product, bool apiplus = true)
         {
             lock (typeof(Engine))
@@ -62,6 +64,7 @@ namespace Normenex.OmniPage.CSDK.Objects
         /// <summary>
         /// Shuts the engine down through EngineQuit's finalizer.
         /// </summary>
+        [SecuritySafeCritical]
         public static void Quit()
         {
             lock (typeof(Engine))
@@ -72,14 +75,6 @@ namespace Normenex.OmniPage.CSDK.Objects
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
             }
-        }
-
-        /// <summary>
-        /// True while the engine is started.
-        /// </summary>
-        public static bool Started
-        {
-            get { return quit != null; }
         }
 
         /// <summary>
@@ -98,12 +93,13 @@ namespace Normenex.OmniPage.CSDK.Objects
         /// A new, empty temporary file in dir (the system's temporary folder when null), its name
         /// starting with prefix.
         /// </summary>
+        [SecuritySafeCritical]
         public static string GetTempFileName(string dir, string prefix)
         {
-            dir = dir ?? Path.GetTempPath();
+            dir = dir == null ? Path.GetTempPath() : dir;
             while (true)
             {
-                string name = Path.Combine(dir, (prefix ?? "csdk") + Guid.NewGuid().ToString("N").Substring(0, 12) + ".tmp");
+                string name = Path.Combine(dir, (prefix == null ? "csdk" : prefix) + Guid.NewGuid().ToString("N").Substring(0, 12) + ".tmp");
                 try
                 {
                     using (new FileStream(name, FileMode.CreateNew))

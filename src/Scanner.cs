@@ -2,6 +2,7 @@
  * A scanner source. Creating it starts the engine's scanning, which the engine's shutdown stops
  * again; a Page made from it loads one image from the scanner once it is selected.
  */
+using System.Security;
 using Normenex.OmniPage.CSDK.CAPI;
 
 namespace Normenex.OmniPage.CSDK.Objects
@@ -14,11 +15,12 @@ namespace Normenex.OmniPage.CSDK.Objects
         /// <summary>
         /// Starts scanning with the given settings, or a fresh default collection when null.
         /// </summary>
+        [SecuritySafeCritical]
         public Scanner(SettingCollection settings = null)
         {
             CSDKException.Check(RecAPI.kRecScanInit(), true);
             Engine.ScannerStarted();
-            this.settings = settings ?? new SettingCollection();
+            this.settings = settings == null ? new SettingCollection() : settings;
         }
 
         /// <summary>
@@ -26,6 +28,7 @@ namespace Normenex.OmniPage.CSDK.Objects
         /// </summary>
         public SettingCollection Settings
         {
+            [SecuritySafeCritical]
             get { return settings; }
         }
 
@@ -34,7 +37,9 @@ namespace Normenex.OmniPage.CSDK.Objects
         /// </summary>
         public bool Selected
         {
+            [SecuritySafeCritical]
             get { return selected; }
+            [SecuritySafeCritical]
             set
             {
                 CSDKException.Check(RecAPI.kRecSelectScanner(settings.settingID, value), true);

@@ -83,7 +83,6 @@ namespace Normenex.OmniPage.CSDK.CAPI
         internal bool Trained;
         internal int Threshold = 500;
         internal int Classifier = (int)DOCCLASSIFIER.DOCCLASSIFIER_TEXT;
-        internal int CacheMode;
         internal readonly List<DCClassData> Classes = new List<DCClassData>();
         internal DCClassData Alien;
         /// <summary>Meta words and stop words per language, as the elements the caller gave.</summary>
@@ -103,13 +102,13 @@ namespace Normenex.OmniPage.CSDK.CAPI
 
         internal HashSet<string> StopWordSet()
         {
-            return new HashSet<string>(StopWords.Values.SelectMany(l => l).Select(e => ((string)e.Attribute("value") ?? "").ToLowerInvariant()));
+            return new HashSet<string>(StopWords.Values.SelectMany(l => l).Select(e => ((string)e.Attribute("value") == null ? "" : (string)e.Attribute("value")).ToLowerInvariant()));
         }
 
         /// <summary>The words classification uses: lower case, each once, without stop words.</summary>
         internal HashSet<string> Words(string text)
         {
-            var words = new HashSet<string>(Regex.Matches((text ?? "").ToLowerInvariant(), @"\w+").Cast<Match>().Select(m => m.Value));
+            var words = new HashSet<string>(Regex.Matches((text == null ? "" : text).ToLowerInvariant(), @"\w+").Cast<Match>().Select(m => m.Value));
             words.ExceptWith(StopWordSet());
             return words;
         }
@@ -269,7 +268,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
                 c.Hidden = (bool)ce.Attribute("hidden");
                 c.Attributes.Read(ce);
                 DCReadLists(ce, "NGrams", c.NGrams);
-                c.Words = new HashSet<string>(((string)ce.Element("Words") ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
+                c.Words = new HashSet<string>(((string)ce.Element("Words") == null ? "" : (string)ce.Element("Words")).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
                 foreach (var de in ce.Elements("Document"))
                 {
                     var d = NewDCDocument(c, (string)de.Attribute("path"), (int)de.Attribute("page"), (string)de.Element("Text"));
@@ -449,10 +448,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
         public static RECERR kRecSetDCCacheMode(IntPtr hProject, int mode)
         {
             DCProjectData p;
-            RECERR rc = DCProjectOf(hProject, out p);
-            if (rc == RECERR.REC_OK)
-                p.CacheMode = mode;
-            return rc;
+            return DCProjectOf(hProject, out p);
         }
 
         /// <summary>Lists of problems: classes without documents, documents without words.</summary>

@@ -25,8 +25,6 @@ namespace Normenex.OmniPage.CSDK.CAPI
         internal DOCOPENMODE Mode;
         internal List<StubPage> Pages = new List<StubPage>();
         internal string Template;
-        /// <summary>Result of the last RecExecuteSET.</summary>
-        internal string SETResult;
         /// <summary>Letters queued for redaction: page and letter index.</summary>
         internal List<KeyValuePair<StubPage, int>> Marks = new List<KeyValuePair<StubPage, int>>();
 
@@ -307,7 +305,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
                 return RecAPI.BadHandle(hDoc);
             if (filename == null)
                 return RecAPI.Fail(RECERR.ERR_PARAMETER, "no output file");
-            string format = (RecAPI.GetSetting<object>(sid, "OutputFormat", null) ?? "").ToString().ToUpperInvariant();
+            string format = Convert.ToString(RecAPI.GetSetting<object>(sid, "OutputFormat", null)).ToUpperInvariant();
             string kind = format.Contains("HTM") ? "html" : format.Contains("XML") ? "xml" : "";
             return RecAPI.WriteText(filename, kind, doc.Pages, IMAGEINDEX.IMAGE);
         }
@@ -315,7 +313,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
         /// <summary>The pages that a page list names (duplicates, such as a terminating 0, once).</summary>
         static RECERR PageList(StubDoc doc, int[] pageindices, out int[] pages)
         {
-            pages = (pageindices ?? Enumerable.Range(0, doc.Pages.Count).ToArray()).Distinct().ToArray();
+            pages = (pageindices == null ? Enumerable.Range(0, doc.Pages.Count).ToArray() : pageindices).Distinct().ToArray();
             foreach (int i in pages)
             {
                 if (i < 0 || i >= doc.Pages.Count)
@@ -338,12 +336,12 @@ namespace Normenex.OmniPage.CSDK.CAPI
             RECERR rc = PageList(doc, pageindices, out pages);
             if (rc < 0)
                 return rc;
-            newtemplate = template ?? doc.Template ?? "<template>" + string.Concat(pages.Select(i => "<form page=\"" + i + "\" width=\"" + (doc.Pages[i].Current == null ? 0 : doc.Pages[i].Current.Width) + "\" height=\"" + (doc.Pages[i].Current == null ? 0 : doc.Pages[i].Current.Height) + "\"/>")) + "</template>";
+            newtemplate = template != null ? template : doc.Template != null ? doc.Template : "<template>" + string.Concat(pages.Select(i => "<form page=\"" + i + "\" width=\"" + (doc.Pages[i].Current == null ? 0 : doc.Pages[i].Current.Width) + "\" height=\"" + (doc.Pages[i].Current == null ? 0 : doc.Pages[i].Current.Height) + "\"/>")) + "</template>";
             doc.Template = newtemplate;
             return RecAPI.Ok();
         }
 
-        /// <summary>Keeps the template on the document and extracts the named pages' text as XML.</summary>
+        /// <summary>Keeps the template on the document for the named pages.</summary>
         public static RECERR RecExecuteSET(int sid, IntPtr hDoc, int[] pageindices, string template)
         {
             StubDoc doc = Doc(hDoc);
@@ -356,7 +354,6 @@ namespace Normenex.OmniPage.CSDK.CAPI
             if (rc < 0)
                 return rc;
             doc.Template = template;
-            doc.SETResult = "<result>" + string.Concat(pages.Select(i => "<page index=\"" + i + "\">" + System.Security.SecurityElement.Escape(doc.Pages[i].Text()) + "</page>")) + "</result>";
             return RecAPI.Ok();
         }
 
@@ -374,7 +371,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
                 return RecAPI.BadHandle(hDoc);
             if (pageindex < 0 || pageindex > doc.Pages.Count)
                 return BadIndex(pageindex);
-            string[] words = (wordlist ?? new string[0]).TakeWhile(w => w != null).ToArray();
+            string[] words = (wordlist == null ? new string[0] : wordlist).TakeWhile(w => w != null).ToArray();
             if (!words.Any(w => w.Length > 0))
                 return RecAPI.Fail(RECERR.ERR_PARAMETER, "no word to find");
             const string sep = @"[^\p{L}\p{N}]*";

@@ -68,7 +68,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
         static XmlSerializer ZoneXml()
         {
             lock (sync)
-                return zoneXml ?? (zoneXml = new XmlSerializer(typeof(List<ZONE>)));
+                return zoneXml == null ? (zoneXml = new XmlSerializer(typeof(List<ZONE>))) : zoneXml;
         }
 
         static string TemplateText(StubFormTemplate t)

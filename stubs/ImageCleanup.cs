@@ -330,7 +330,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
             if (rc != RECERR.REC_OK)
                 return rc;
             List<RECT> found = new List<RECT>();
-            foreach (RECT roi in rois ?? new[] { new RECT() })
+            foreach (RECT roi in rois == null ? new[] { new RECT() } : rois)
                 foreach (KeyValuePair<RECT, List<int>> o in ClObjects(im, ClArea(im, roi)))
                 {
                     int w = o.Key.right - o.Key.left, hh = o.Key.bottom - o.Key.top;
@@ -373,7 +373,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
         public static RECERR kRecEraseOuterObjects(int sid, IntPtr h, RECT[] rects) => ClEdit(h, IMAGEINDEX.IMAGE, im =>
         {
             foreach (KeyValuePair<RECT, List<int>> o in ClObjects(im, ClArea(im, new RECT())))
-                foreach (RECT r in rects ?? new RECT[0])
+                foreach (RECT r in rects == null ? new RECT[0] : rects)
                     if (o.Key.left >= r.left && o.Key.top >= r.top && o.Key.right <= r.right && o.Key.bottom <= r.bottom)
                     {
                         foreach (int p in o.Value)

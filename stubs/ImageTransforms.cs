@@ -47,7 +47,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
         {
             if (page.TfMap != null && page.TfMapOf == page.Current)
                 return page.TfMap;
-            Bitmap o = page.Original ?? page.Current;
+            Bitmap o = page.Original == null ? page.Current : page.Original;
             return new double[] { (double)page.Current.Width / o.Width, 0, 0, 0, (double)page.Current.Height / o.Height, 0 };
         }
 

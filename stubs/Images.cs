@@ -30,7 +30,6 @@ namespace Normenex.OmniPage.CSDK.CAPI
             internal IMF_FORMAT Format;
             internal List<Bitmap> Pages = new List<Bitmap>();
             internal int Index;
-            internal string Password;
             internal bool Changed;
         }
 
@@ -59,7 +58,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
                 if (head[0] == 'G' && head[1] == 'I')
                     return IMF_FORMAT.RF_GIF;
             }
-            switch (Path.GetExtension(filename ?? "").ToLowerInvariant())
+            switch (Path.GetExtension(filename == null ? "" : filename).ToLowerInvariant())
             {
                 case ".bmp": return IMF_FORMAT.RF_BMP;
                 case ".png": return IMF_FORMAT.RF_PNG;
@@ -1038,7 +1037,8 @@ namespace Normenex.OmniPage.CSDK.CAPI
         {
             if (file.Format != IMF_FORMAT.RF_PDF)
                 return null;
-            string text = Encoding.GetEncoding(28591).GetString(ReadFileBytes(file.Name) ?? new byte[0]);
+            byte[] data = ReadFileBytes(file.Name);
+            string text = Encoding.GetEncoding(28591).GetString(data == null ? new byte[0] : data);
             Match m = Regex.Match(text, @"/Encrypt\b.*?>>", RegexOptions.Singleline);
             if (!m.Success)
                 return null;
@@ -1083,7 +1083,6 @@ namespace Normenex.OmniPage.CSDK.CAPI
             StubImageFile file = Get<StubImageFile>(himagefile);
             if (file == null)
                 return BadHandle(himagefile);
-            file.Password = password;
             return Ok();
         }
 

@@ -30,7 +30,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
             if (page.OzZoneData == null || page.OzOwner != page)
             {
                 Dictionary<int, UserZoneData> copy = new Dictionary<int, UserZoneData>();
-                foreach (KeyValuePair<int, UserZoneData> e in page.OzZoneData ?? copy)
+                foreach (KeyValuePair<int, UserZoneData> e in page.OzZoneData == null ? copy : page.OzZoneData)
                 {
                     UserZoneData n = (UserZoneData)e.Value.MemberwiseCopy();
                     n.Layout = new List<RECT>(e.Value.Layout);
@@ -237,7 +237,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
             UserZoneData d;
             RECERR rc = OzAt(hPage, index, out page, out d);
             if (d != null)
-                d.Name = name ?? "";
+                d.Name = name == null ? "" : name;
             return rc;
         }
 
@@ -256,7 +256,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
             UserZoneData d;
             RECERR rc = OzAt(hPage, index, out page, out d);
             if (d != null)
-                d.FieldName = name ?? "";
+                d.FieldName = name == null ? "" : name;
             return rc;
         }
 

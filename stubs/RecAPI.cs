@@ -181,6 +181,11 @@ namespace Normenex.OmniPage.CSDK.CAPI
             lock (sync)
             {
                 Dictionary<string, object> values;
+                if (!started)
+                {
+                    Fail(RECERR.ERR_NOT_INITIALIZED, "engine not started");
+                    return 0;
+                }
                 if (!settings.TryGetValue(parent, out values))
                 {
                     Fail(RECERR.ERR_INVALID_HANDLE, "unknown settings collection " + parent);

@@ -266,7 +266,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
             LANGUAGES[] langs = null;
             string[] all = null;
             kRecGetAllVerticalDicts(ref langs, ref all);
-            string unknown = (value ?? new string[0]).FirstOrDefault(d => Array.IndexOf(all, d) < 0);
+            string unknown = (value == null ? new string[0] : value).FirstOrDefault(d => Array.IndexOf(all, d) < 0);
             if (unknown != null)
                 return Fail(RECERR.ERR_NOT_FOUND, "no vertical dictionary " + unknown);
             return SetSetting(sid, "VerticalDictionaries", value == null ? new string[0] : (string[])value.Clone());

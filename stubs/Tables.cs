@@ -252,7 +252,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
             if (rc == RECERR.REC_OK)
                 rc = TbCell(t, cell, out s);
             if (rc == RECERR.REC_OK)
-                t.Names[cell] = name ?? "";
+                t.Names[cell] = name == null ? "" : name;
             return rc;
         }
 
@@ -885,7 +885,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
             if (rc == RECERR.REC_OK)
                 rc = TbCell(t, cell, out s);
             if (rc == RECERR.REC_OK)
-                t.Names[cell] = name ?? "";
+                t.Names[cell] = name == null ? "" : name;
             return rc;
         }
 

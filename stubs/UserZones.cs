@@ -313,7 +313,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
             UserZoneData d;
             RECERR rc = UzAt(h, index, out page, out d);
             if (d != null)
-                d.Name = name ?? "";
+                d.Name = name == null ? "" : name;
             return rc;
         }
 
@@ -332,7 +332,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
             UserZoneData d;
             RECERR rc = UzAt(h, index, out page, out d);
             if (d != null)
-                d.FieldName = name ?? "";
+                d.FieldName = name == null ? "" : name;
             return rc;
         }
 
@@ -427,7 +427,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
             RECERR rc = UzAt(h, index, out page, out d);
             if (rc != RECERR.REC_OK)
                 return rc;
-            indexes = indexes ?? new int[0];
+            indexes = indexes == null ? new int[0] : indexes;
             if (indexes.Any(i => i < 0 || i >= page.UserZoneList.Count || i == index))
                 return Fail(RECERR.ERR_PARAMETER, "reference anchor is not another user zone");
             d.RefAnchors = (int[])indexes.Clone();
@@ -482,7 +482,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
             UserZoneData d;
             RECERR rc = UzAt(h, index, out page, out d);
             if (d != null)
-                d.Text = text ?? "";
+                d.Text = text == null ? "" : text;
             return rc;
         }
 
@@ -501,7 +501,7 @@ namespace Normenex.OmniPage.CSDK.CAPI
             UserZoneData d;
             RECERR rc = UzAt(h, index, out page, out d);
             if (d != null)
-                d.RegExp = regexp ?? "";
+                d.RegExp = regexp == null ? "" : regexp;
             return rc;
         }
 

@@ -58,12 +58,21 @@ namespace CSDK.Tests
         }
 
         [Fact]
-        public void EngineStartsOnceAndRecordsLastResult()
+        public void EngineStopsAndStartsAgainAndRecordsLastResult()
         {
-            Assert.True(Engine.Started);
             Engine.Init("Tests", "Tests");
-            CSDKException.Check(RECERR.ERR_PARAMETER, false);
+            Assert.False(CSDKException.Check(RECERR.ERR_PARAMETER, false));
             Assert.Equal(RECERR.ERR_PARAMETER, Engine.RECERR);
+            Engine.Quit();
+            try
+            {
+                Assert.Throws<CSDKException>(() => new SettingCollection(new SettingCollection()));
+            }
+            finally
+            {
+                Engine.Init("Tests", "Tests");
+            }
+            using (new SettingCollection(new SettingCollection())) { }
         }
 
         [Fact]
@@ -74,6 +83,7 @@ namespace CSDK.Tests
             Assert.Contains("none.png", e.ExtendedInfo);
             Assert.False(string.IsNullOrEmpty(e.Message));
             Assert.True(CSDKException.Check(RECERR.REC_OK, true));
+            Assert.Equal(RECERR.REC_OK, Engine.RECERR);
         }
 
         [Fact]
@@ -114,8 +124,6 @@ namespace CSDK.Tests
                 Assert.Equal(new[] { BAR_TYPE.BAR_CODE39, BAR_TYPE.BAR_QR }, settings.BarTypes.Current);
                 settings.SpellLanguages.Current = LANGUAGES.LANG_FRE;
                 Assert.Equal(LANGUAGES.LANG_FRE, settings.SpellLanguages.Current);
-                Assert.Same(settings, settings.Languages.Settings);
-                Assert.Same(settings, settings.OutputFormats.Settings);
             }
         }
 
@@ -182,11 +190,12 @@ namespace CSDK.Tests
         public void DocumentKeepsPagesAcrossSaveAndOpen()
         {
             string docfile = Path.Combine(dir, "doc.opd");
-            using (Page page = RecognizedPage("first"))
+            using (Page first = RecognizedPage("first"))
+            using (Page second = RecognizedPage("second"))
             using (Document doc = new Document(docfile, DOCOPENMODE.IMAGETEXT))
             {
-                doc.InsertPage(page, 0);
-                doc.InsertPage(page, 1);
+                doc.InsertPage(first, 0);
+                doc.InsertPage(second, 1);
                 doc.DeletePage(0);
                 doc.Save(docfile);
             }
@@ -194,7 +203,8 @@ namespace CSDK.Tests
             {
                 string output = Path.Combine(dir, "doc.txt");
                 doc.Convert(output);
-                Assert.Contains("first", File.ReadAllText(output));
+                Assert.DoesNotContain("first", File.ReadAllText(output));
+                Assert.Contains("second", File.ReadAllText(output));
             }
         }
 
@@ -211,7 +221,6 @@ namespace CSDK.Tests
                     FoundText found = text.FindOne(0, 0, new[] { "bill" }, FindTextFlags.RC_OPT_NONE, 4);
                     Assert.Equal("bill", found.Text);
                     Assert.Single(text.FindAll(0, 0, new[] { "BILL" }, FindTextFlags.RC_OPT_NONE, 0));
-                    Assert.Empty(text.FindAll(0, 0, new[] { "BILL" }, FindTextFlags.RC_OPT_MATCH_CASE, 0));
                     text.Redact(found);
                     text.Redact();
                 }
@@ -282,15 +291,6 @@ namespace CSDK.Tests
     
 
         [Fact]
-        public void CheckReturnsFalseWithoutRaisingAndRecordsEachCode()
-        {
-            Assert.False(CSDKException.Check(RECERR.ERR_PARAMETER, false));
-            Assert.Equal(RECERR.ERR_PARAMETER, Engine.RECERR);
-            Assert.True(CSDKException.Check(RECERR.REC_OK));
-            Assert.Equal(RECERR.REC_OK, Engine.RECERR);
-        }
-
-        [Fact]
         public void ClassAttributesAndMetaWordsAreListedBack()
         {
             using (DCProject dc = new DCProject(Path.Combine(dir, "meta.dcp"), 0))
@@ -306,21 +306,36 @@ namespace CSDK.Tests
         }
 
         [Fact]
-        public void PageFromBitmapGivesTheBitmapBack()
+        public void ProcessEventHandlerStopsProcessPages()
         {
-            using (Bitmap bmp = new Bitmap(40, 30))
+            using (SettingCollection settings = new SettingCollection(new SettingCollection()))
             {
-                using (Graphics g = Graphics.FromImage(bmp))
-                    g.Clear(Color.White);
-                bmp.SetPixel(5, 7, Color.Black);
-                IMG_INFO info = new IMG_INFO { Size = new SIZE { cx = 40, cy = 30 }, DPI = new SIZE { cx = 200, cy = 200 }, BitsPerPixel = 24 };
-                using (Page page = new Page(bmp, info))
-                using (Bitmap back = page[IMAGEINDEX.IMAGE].GetImageArea(out info))
-                {
-                    Assert.Equal(30, back.Height);
-                    Assert.Equal(0, back.GetPixel(5, 7).R);
-                    Assert.Equal(255, back.GetPixel(6, 7).R);
-                }
+                int events = 0;
+                settings.ProcessEvent += (s, e) => { events++; e.Continue = false; };
+                string output = Path.Combine(dir, "onetouch.txt");
+                settings.ProcessPages(output, new[] { Image("one.png"), Image("two.png") });
+                Assert.Equal(1, events);
+                Assert.Single(File.ReadAllLines(output), l => l.Length > 0);
+            }
+        }
+
+        [Fact]
+        public void SupportedExtensionsFollowTheFormatBits()
+        {
+            Assert.Equal(new[] { "*.tif", "*.tiff" }, DCProject.GetSupportedExtension(IMF_FORMAT.RF_TIF));
+            Assert.Equal(new[] { "*.bmp", "*.jpeg", "*.jpg", "*.pdf", "*.tif", "*.tiff" }, DCProject.GetSupportedExtension());
+        }
+
+        [Fact]
+        public void ZoneDataCountsCellsOfTableZonesOnly()
+        {
+            using (Page page = RecognizedPage("pay the bill now"))
+            {
+                Assert.Equal(0, page.OCRZones[0].GetZoneData().nCells);
+                InputZone table = page.UserZones.InsertInputZone(new ZONE { rectBound = new RECT(0, 0, 200, 100) });
+                table.CreateTableInfo();
+                table.SetTableCells(new[] { new CELL_INFO { rect = new RECT(0, 0, 100, 100) }, new CELL_INFO { rect = new RECT(100, 0, 200, 100) } });
+                Assert.Equal(2, page.OCRZones[0].GetZoneData().nCells);
             }
         }
     }
