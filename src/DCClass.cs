@@ -80,18 +80,16 @@ namespace Normenex.OmniPage.CSDK.Objects
         /// <returns>True if the objects are equal</returns>
         public override bool Equals(object obj)
         {
-            if (!base.Equals(obj))
-                return false;
-            return true;
+            return this == (obj as DCClass);
         }
 
         /// <summary>
-        /// Default hash implementation
+        /// Hash of the engine handle, so that equal classes hash alike
         /// </summary>
         /// <returns></returns>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return hClass.GetHashCode();
         }
         #endregion
 

@@ -204,8 +204,10 @@ namespace Normenex.OmniPage.CSDK.Objects
         public void InsertPage(Page page, int index)
         {
             // Locking the Page object keeps two threads from inserting or updating the same page
-            // at the same time through these methods.
+            // at the same time through these methods; locking Settings keeps the save, force and
+            // restore of its shared value below from interleaving between pages.
             lock (page)
+            lock (Settings)
             {
                 // The current value of APIPlus.FreehPageAfterInsert is saved, forced to false for
                 // the engine call, and restored in finally. The caller's value is therefore back
@@ -233,6 +235,7 @@ namespace Normenex.OmniPage.CSDK.Objects
         public void UpdatePage(Page page, int index)
         {
             lock (page)
+            lock (Settings)
             {
                 bool freehpage = Settings["APIPlus.FreehPageAfterInsert"].BoolValue;
                 Settings["APIPlus.FreehPageAfterInsert"].BoolValue = false;

@@ -195,7 +195,7 @@ public class SettingCollection : SettingNode, IDisposable
 	[System.Security.SecuritySafeCritical]  // auto-generated
 	public void Load(String filename)
 	{
-		RecAPI.kRecSettingLoad(settingID, filename);
+		CSDKException.Check(RecAPI.kRecSettingLoad(settingID, filename), true);
 	}
 	/// <summary>
 	/// Passes true so the finalizer is suppressed once the engine collection has been deleted.
@@ -205,14 +205,14 @@ public class SettingCollection : SettingNode, IDisposable
 	   Dispose(true);
 	}
 	/// <summary>
-	/// The engine collection is deleted when settingID is non-zero, and the handle is then set to
-	/// -1. The disposing flag only decides whether the finalizer is suppressed; the native delete
+	/// The engine collection is deleted when settingID is neither zero nor -1, and the handle is
+	/// then set to -1, so a second Dispose deletes nothing. The disposing flag only decides whether the finalizer is suppressed; the native delete
 	/// runs on both the Dispose path and the finalizer path.
 	/// </summary>
 	[System.Security.SecuritySafeCritical]  // auto-generated
 	protected virtual void Dispose(bool disposing)    
 	{
-		if (settingID != 0)
+		if (settingID != 0 && settingID != -1)
 			CSDKException.Check(RecAPI.kRecDeleteSettingsCollection(settingID), true);
 		settingID = -1;
 	   if (disposing)

@@ -97,7 +97,9 @@ namespace CSDK.Tests
                     Assert.Equal(70, child.ImageBrightness);
                     child.ImageBrightness = 20;
                     Assert.Equal(70, parent.ImageBrightness);
+                    child.Dispose();
                 }
+                Assert.Throws<CSDKException>(() => parent.Load(Path.Combine(dir, "none.ini")));
                 parent.FilterPlus = "0123";
                 Assert.Equal("0123", parent.FilterPlus);
             }
@@ -275,7 +277,8 @@ namespace CSDK.Tests
             File.WriteAllText(letter, "dear friend yours sincerely");
             using (DCProject dc = new DCProject(project, 0))
             {
-                dc.AddDocument(dc.AddClass("invoice"), invoice, 0);
+                DCClass invoiceClass = dc.AddClass("invoice");
+                dc.AddDocument(invoiceClass, invoice, 0);
                 dc.AddDocument(dc.AddClass("letter"), letter, 0);
                 dc.Train();
                 DCClass best;
@@ -283,6 +286,7 @@ namespace CSDK.Tests
                 bool classified;
                 dc.ClassifyText("the invoice amount", out best, out confidence, out classified);
                 Assert.Equal("invoice", best.Name);
+                Assert.Contains(best, new HashSet<DCClass> { invoiceClass });
                 dc.Save();
             }
             using (DCProject dc = DCProject.Open(project, 0))
