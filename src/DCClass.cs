@@ -203,7 +203,7 @@ namespace Normenex.OmniPage.CSDK.Objects
             [SecuritySafeCritical]
             set
             {
-                RECERR err = 0;
+                RECERR err = RECERR.REC_OK;
                 // True maps to kRecHideDCClass and false to kRecUnhideDCClass. Both branches share
                 // the single Check call below.
                 if (!value)

@@ -70,7 +70,7 @@ namespace Normenex.OmniPage.CSDK.Objects
         {
             hformtemplatepage = IntPtr.Zero;
             Settings = settings;
-            RECERR err = 0;
+            RECERR err = RECERR.REC_OK;
             IntPtr pByteBuffer = IntPtr.Zero;
             IntPtr pByteBufferSize = IntPtr.Zero;
             IntPtr pWritten = IntPtr.Zero;

@@ -1169,7 +1169,7 @@ InitCommon();
             // Both locals are declared outside the lock so the event and error steps after it can
             // read them.
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 // Dirty is set before the native call, so it stays true even when the call fails.
@@ -1240,7 +1240,7 @@ InitCommon();
         internal void SetUserZoneFormFieldName(string name, UserZone zone)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -1292,7 +1292,7 @@ InitCommon();
         internal void SetUserZoneAttribute(string key, string value, UserZone zone)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -1319,7 +1319,7 @@ InitCommon();
         internal void SetZoneBarTypes(BAR_ENA[] types, UserZone zone, bool barbinary)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -1347,7 +1347,7 @@ InitCommon();
         internal void DeleteUserZone(UserZone zone)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -1378,7 +1378,7 @@ InitCommon();
         internal void UpdateUserZone(IMAGEINDEX imageindex, ZONE zoneinfo, InputZone zone)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -1419,7 +1419,7 @@ InitCommon();
         internal void AddUserZoneRect(IMAGEINDEX imageindex, RECT rect, InputZone zone)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -1446,7 +1446,7 @@ InitCommon();
         internal void SubUserZoneRect(IMAGEINDEX imageindex, RECT rect, InputZone zone)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -1472,7 +1472,7 @@ InitCommon();
         internal void SetUserZoneLayout(IMAGEINDEX imageindex, RECT[] rects, InputZone zone)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -1521,7 +1521,7 @@ InitCommon();
         internal void SetUserZoneRefAnchors(REF_ANCHOR_MODE mode, UserZone[] anchors, InputZone zone)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 int[] intanchors = new int[anchors.Length];
@@ -1579,7 +1579,7 @@ InitCommon();
         internal void LocateComb(InputZone zone)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -1606,7 +1606,7 @@ InitCommon();
         internal void CreateCombInfo(InputZone zone, bool hastopborder, COMB_SPLITTER_HEIGHT splitterHeight)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -1632,7 +1632,7 @@ InitCommon();
         internal void DeleteCombInfo(InputZone zone)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -1688,7 +1688,7 @@ InitCommon();
         internal void SetCombInfo(InputZone zone, bool hastopborder, COMB_SPLITTER_HEIGHT splitterHeight)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -1727,7 +1727,7 @@ InitCommon();
         internal void SetCombCells(InputZone zone, IMAGEINDEX imageindex, COMB_CELL_INFO[] cells)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -1770,7 +1770,7 @@ InitCommon();
         internal void LocateTable(InputZone zone, bool force)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -1797,7 +1797,7 @@ InitCommon();
         internal void LocateTableColumns(InputZone zone)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -1824,7 +1824,7 @@ InitCommon();
         internal void CreateTableInfo(InputZone zone)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -1970,7 +1970,7 @@ InitCommon();
         internal void SetTableCells(InputZone zone, IMAGEINDEX imageindex, CELL_INFO[] cells)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -2046,7 +2046,7 @@ InitCommon();
         internal void SplitTableCells(InputZone zone, IMAGEINDEX imageindex, bool vertical, RECT rect, POINT position, int linewidth, RLSTYLE linestyle, int linecolor)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -2073,7 +2073,7 @@ InitCommon();
         internal void MergeTableCells(InputZone zone, IMAGEINDEX imageindex, RECT rect)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -2126,7 +2126,7 @@ InitCommon();
         internal void SetTableCellColor(InputZone zone, int cellindex, uint color)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -2194,7 +2194,7 @@ InitCommon();
         internal void MoveTableCellBorder(InputZone zone, IMAGEINDEX imageindex, int cellindex, BORDERINDEX borderindex, POINT newposition)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -2234,7 +2234,7 @@ InitCommon();
         internal void UpdateAnchorZone(IMAGEINDEX imageindex, RECT rect, AnchorZone zone)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -2274,7 +2274,7 @@ InitCommon();
         internal void SetAnchorZoneFlag(ANCHORFLAG flag, bool value, AnchorZone zone)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -2314,7 +2314,7 @@ InitCommon();
         internal void SetAnchorZoneText(string zonetext, AnchorZone zone)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -2355,7 +2355,7 @@ InitCommon();
         internal void SetAnchorZoneRegExp(string zonetext, AnchorZone zone)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -2395,7 +2395,7 @@ InitCommon();
         internal void SetAnchorZoneDrift(IMAGEINDEX imageindex, SIZE size, AnchorZone zone)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -2436,7 +2436,7 @@ InitCommon();
         internal void SetAnchorZoneRefPoint(ANCHOR_REF_POINT refpoint, AnchorZone zone)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -2478,7 +2478,7 @@ InitCommon();
         internal void SetUserZoneAnchorContent(ANCHORCONTENT content, AnchorZone zone)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -2504,7 +2504,7 @@ InitCommon();
         internal void SetUserZoneAnchorType(ANCHORTYPE type, AnchorZone zone)
         {
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -2583,7 +2583,7 @@ InitCommon();
             // before the null could be returned.
             InputZone zoneObj = null;
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -2633,7 +2633,7 @@ InitCommon();
             // Same flow as InsertInputZone, for a drop-out color zone defined only by a rectangle.
             InputZone zoneObj = null;
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -2679,7 +2679,7 @@ InitCommon();
             // passes this page's settings.
             AnchorZone zoneObj = null;
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -2719,7 +2719,7 @@ InitCommon();
             // for lists that were replaced.
             bool usercontentchanged = false;
             bool ocrcontentchanged = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -2754,7 +2754,7 @@ InitCommon();
         {
             // Asks the engine to turn OCR zones into user zones, then rebuilds listUserZones.
             // listOCRZones is not re-collected here.
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -2791,7 +2791,7 @@ InitCommon();
         {
             // Drops recognition results for this page and rebuilds only the OCR zone list.
             bool ocrzonesupdate = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 this.Dirty = true;
@@ -4583,7 +4583,7 @@ InitCommon();
             // rebuilds both lists and raises invalidation. Any error is thrown last.
             bool usercontentchanged = false;
             bool ocrcontentchanged = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 // The name is captured first, because the Set call below restores it after
@@ -4624,7 +4624,7 @@ InitCommon();
             // still runs on failure, and result keeps the first error.
             bool usercontentchanged = false;
             bool ocrcontentchanged = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 // The template name is kept for the same reason as in the file overload.
@@ -4759,7 +4759,7 @@ InitCommon();
             // invalidation before any error is thrown.
             bool usercontentchanged = false;
             bool ocrcontentchanged = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 IntPtr ptr = this.Handle;
@@ -4792,7 +4792,7 @@ InitCommon();
             // zones, then throws any stored error.
             bool usercontentchanged = false;
             bool ocrcontentchanged = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 IntPtr ptr = this.Handle;
@@ -4824,7 +4824,7 @@ InitCommon();
             // Same as applying a template page, but the template is read from a file.
             bool usercontentchanged = false;
             bool ocrcontentchanged = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 IntPtr ptr = this.Handle;
@@ -4852,7 +4852,7 @@ InitCommon();
         {
             bool usercontentchanged = false;
             bool ocrcontentchanged = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 IntPtr ptr = this.Handle;
@@ -4902,7 +4902,7 @@ InitCommon();
             // result objects. It throws on an error only when nothing matched.
             bool usercontentchanged = false;
             bool ocrcontentchanged = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             IntPtr formcollptr = System.IntPtr.Zero;
             IntPtr maptemp = System.IntPtr.Zero;
             // matching starts at 0, so it keeps a defined value after the call whatever the engine
@@ -4998,7 +4998,7 @@ InitCommon();
             // zones may change.
             bool usercontentchanged = false;
             bool ocrcontentchanged = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 IntPtr ptr = this.Handle;
@@ -5029,7 +5029,7 @@ InitCommon();
             // after the events.
             bool usercontentchanged = false;
             bool ocrcontentchanged = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 IntPtr ptr = this.Handle;
@@ -5060,7 +5060,7 @@ InitCommon();
             // Recognizes the page and then rebuilds only the OCR zone list. User zones are not
             // re-collected.
             bool ocrcontentchanged = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 IntPtr ptr = this.Handle;
@@ -5089,7 +5089,7 @@ InitCommon();
             // Recognition variant that also writes results to filename. Only the OCR list is
             // re-collected.
             bool ocrcontentchanged = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 IntPtr ptr = this.Handle;
@@ -5218,7 +5218,7 @@ InitCommon();
             // which native index each zone object stands for.
             bool usercontentchanged = false;
             bool ocrcontentchanged = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 IntPtr ptr = this.Handle;
@@ -5315,7 +5315,7 @@ InitCommon();
         {
             bool usercontentchanged = false;
             bool ocrcontentchanged = false;
-            RECERR result = 0;
+            RECERR result = RECERR.REC_OK;
             lock (this)
             {
                 IntPtr ptr = this.Handle;
