@@ -7,7 +7,7 @@ namespace Normenex.OmniPage.CSDK.Objects
 	public class DCMatch
 	{
 		/// <summary>
-		///	contains a reference to a class matchec during classification.
+		///	contains a reference to a class matched during classification.
 		///	The class reference can be used in operations that support it.
 		/// </summary>
 		public DCClass Class { get; internal set; }

@@ -85,9 +85,9 @@ namespace Normenex.OmniPage.CSDK.Objects
             DCMatchDecision = DCMatchDecision.DCMD_UNDEFINED;
             DCSelectedClass = null;
 
-            IntPtr DCSelectedClassHandler = IntPtr.Zero;
+            IntPtr DCSelectedClassHandle = IntPtr.Zero;
             int iDCMatchDecision = 0;
-            CSDKException.Check(RecAPI.kRecEvalDCMatchInfo((int)projectType, hDCPredictedClass == null ? IntPtr.Zero : hDCPredictedClass.hClass, (int)confidenceLevel, hDCTargetClass == null ? IntPtr.Zero : hDCTargetClass.hClass, confidenceThr, out iDCMatchDecision, out DCSelectedClassHandler), true);
+            CSDKException.Check(RecAPI.kRecEvalDCMatchInfo((int)projectType, hDCPredictedClass == null ? IntPtr.Zero : hDCPredictedClass.hClass, (int)confidenceLevel, hDCTargetClass == null ? IntPtr.Zero : hDCTargetClass.hClass, confidenceThr, out iDCMatchDecision, out DCSelectedClassHandle), true);
 
             try
             {
@@ -97,7 +97,7 @@ namespace Normenex.OmniPage.CSDK.Objects
 
             // Unlike the classify methods, the selected class is wrapped even when the handle is
             // IntPtr.Zero, so callers get a DCClass rather than null.
-            DCSelectedClass = new DCClass(DCSelectedClassHandler);
+            DCSelectedClass = new DCClass(DCSelectedClassHandle);
         }
 
         [SEC.SecuritySafeCritical]
@@ -419,9 +419,9 @@ namespace Normenex.OmniPage.CSDK.Objects
 
             try
             {
-                var xeMetaWord = GetWordXElement(xml);
+                var xeStopWord = GetWordXElement(xml);
                 var list = new List<DCStopWord>();
-                foreach (var x in xeMetaWord.Nodes())
+                foreach (var x in xeStopWord.Nodes())
                     list.Add(new DCStopWord()
                     {
                         Word = ((XElement)x).Attribute("value").Value,
